@@ -1,0 +1,250 @@
+using System;
+using System.Windows;
+
+using Calvirel.BrabeLor.MovieEngine;
+using Calvirel.BrabeLor.Models;
+using Calvirel.BrabeLor.DAL;
+
+namespace Calvirel.BrabeLor.PreviewEngine
+{
+    internal partial class MoviePreviewEngine : IPreviewEngine, ISampleCallback
+    {
+        #region Member Variables
+
+        /// <summary>
+        /// The movie object does the actual playback; this engine relays its events with itself as
+        /// the sender.
+        /// </summary>
+        Movie m_movie;
+
+        PlaybackState m_playbackState;
+        ILibraryItem m_item;
+
+        #endregion
+
+        #region Construction
+        public MoviePreviewEngine()
+        {
+            // The state starts as Stop and afterwards follows only the movie's own state events.
+            m_playbackState = PlaybackState.Stop;
+
+            m_movie = new Movie();
+
+            m_movie.PlaybackStateChanged += new PlaybackStateChangedEventHandler(OnPlaybackState);
+            m_movie.VideoStreamUpdated += new VideoStreamUpdatedHandler(OnUpdateVideoStream);
+            m_movie.PlaybackProgressChanged += new PlaybackProgressEventHandler(OnPlaybackProgress);
+        }
+        #endregion
+
+        #region Properties
+        public virtual ILibraryItem PreviewItem
+        {
+            set
+            {
+                MovieLibraryDAL movieDAL = null;
+
+                IMovieElement element = null;
+
+                System.Collections.Generic.List<IMovieElement> videos = null;
+                System.Collections.Generic.List<IMovieElement> musics = null;
+                System.Collections.Generic.List<IMovieElement> graphics = null;
+
+                string name = null;
+                string description = null;
+
+                // The final argument false is passed as is to the DAL load call.
+                movieDAL = MovieLibraryDAL.GetInstance();
+
+                videos = new System.Collections.Generic.List<IMovieElement>();
+                musics = new System.Collections.Generic.List<IMovieElement>();
+                graphics = new System.Collections.Generic.List<IMovieElement>();
+
+                name = String.Empty;
+                description = String.Empty;
+
+                // The movie is looked up by item name. If the load fails, the movie keeps its
+                // previous element lists, but m_item still changes below.
+                if(movieDAL.LoadMovie(value.Name, ref name, ref description, ref videos, ref musics, ref graphics, false))
+                {
+                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newVideos = null;
+                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newMusics = null;
+                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newGraphics = null;
+
+                    // The loaded lists are copied into new observable collections, so the movie
+                    // never holds the DAL's list instances.
+                    newVideos = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+
+                    foreach(IMovieElement video in videos)
+                    {
+                        newVideos.Add(video);
+                    }
+
+                    newMusics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+
+                    foreach (IMovieElement music in musics)
+                    {
+                        newMusics.Add(music);
+                    }
+
+                    newGraphics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+
+                    foreach (IMovieElement graphic in graphics)
+                    {
+                        newGraphics.Add(graphic);
+                    }
+
+                    m_movie.Videos = newVideos;
+                    m_movie.Musics = newMusics;
+                    m_movie.Graphics = newGraphics;
+                }
+
+                // A null value throws at value.Name before this line runs, so m_item is never set
+                // to null here.
+                m_item = value;
+            }
+
+            get { return m_item; }
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public virtual void Play()
+        {
+            m_movie.Play();
+        }
+
+        public virtual void Pause()
+        {
+            m_movie.Pause();
+        }
+
+        public virtual void Resume()
+        {
+            // Resume calls Play, so resuming depends on Movie.Play continuing from the paused
+            // position.
+            m_movie.Play();
+        }
+
+        public virtual void Stop()
+        {
+            m_movie.Stop();
+        }
+
+        public virtual TimeSpan Duration
+        {
+            get { return m_movie.Duration; }
+        }
+
+        public virtual TimeSpan CurrentPosition
+        {
+            get { return m_movie.CurrentPosition; }
+        }
+
+        public virtual void GoTo(TimeSpan position)
+        {
+            m_movie.GoTo(position);
+        }
+
+        public virtual String Name
+        {
+            get
+            {
+                 if (m_item != null)
+                {
+                    return m_item.Name;
+                }
+                else
+                {
+                    return String.Empty;
+                }
+            }
+        }
+        #endregion
+
+        #region ISampleCallback
+        /// <summary>
+        /// Frames mostly come through the movie's VideoStreamUpdated event, and this callback
+        /// raises the same event.
+        /// </summary>
+        public virtual void UpdateSample(double time, IntPtr buffer, long bufferSize, int width, int height)
+        {
+            raise_VideoStreamUpdated(new VideoStreamUpdatedEventArgs(buffer, bufferSize, width, height));
+        }
+        #endregion
+
+        #region Events
+        event PlaybackStateChangedEventHandler m_PlaybackStateChanged;
+        public virtual event PlaybackStateChangedEventHandler PlaybackStateChanged
+        {
+            add { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Combine(m_PlaybackStateChanged, value); }
+            remove { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Remove(m_PlaybackStateChanged, value); }
+        }
+
+        event PlaybackProgressEventHandler m_PlaybackProgressChanged;
+        public virtual event PlaybackProgressEventHandler PlaybackProgressChanged
+        {
+            add { m_PlaybackProgressChanged = (PlaybackProgressEventHandler)System.Delegate.Combine(m_PlaybackProgressChanged, value); }
+            remove { m_PlaybackProgressChanged = (PlaybackProgressEventHandler)System.Delegate.Remove(m_PlaybackProgressChanged, value); }
+        }
+
+        /// <summary>
+        /// Copying the delegate first keeps a handler removed at the same moment from causing a
+        /// NullReferenceException.
+        /// </summary>
+        protected virtual void raise_PlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
+        {
+            PlaybackProgressEventHandler handler = null;
+
+            handler = m_PlaybackProgressChanged;
+
+            if (null != handler)
+            {
+                handler(sender, args);
+            }
+        }
+
+        event VideoStreamUpdatedHandler m_VideoStreamUpdated;
+        public virtual event VideoStreamUpdatedHandler VideoStreamUpdated
+        {
+            add { m_VideoStreamUpdated = (VideoStreamUpdatedHandler)System.Delegate.Combine(m_VideoStreamUpdated, value); }
+            remove { m_VideoStreamUpdated = (VideoStreamUpdatedHandler)System.Delegate.Remove(m_VideoStreamUpdated, value); }
+        }
+
+        protected virtual void raise_VideoStreamUpdated(VideoStreamUpdatedEventArgs value)
+        {
+            VideoStreamUpdatedHandler handler = null;
+
+            handler = m_VideoStreamUpdated;
+
+            if (null != handler)
+            {
+                handler(value);
+            }
+        }
+        #endregion
+
+        #region Event Handlers
+        private void OnPlaybackProgress(Object sender, PlaybackProgressEventArgs args)
+        {
+            raise_PlaybackProgressChanged(this, args);
+        }
+
+        /// <summary>
+        /// The cached state is updated before listeners run, so they see the new state.
+        /// </summary>
+        private void OnPlaybackState(Object sender, PlaybackState newState)
+        {
+            m_playbackState = newState;
+
+            raise_PlaybackStateChanged(this, newState);
+        }
+
+        private void OnUpdateVideoStream(VideoStreamUpdatedEventArgs args)
+        {
+            raise_VideoStreamUpdated(args);
+        }
+        #endregion
+    }
+}
