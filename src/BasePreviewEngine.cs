@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Timers;
 using System.Windows;
 using Calvirel.BrabeLor.MovieEngine;
-using Calvirel.BrabeLor.Utils;
 using Calvirel.BrabeLor.Models;
 using Calvirel.BrabeLor.DAL;
 
@@ -34,6 +33,19 @@ namespace Calvirel.BrabeLor.PreviewEngine
         protected Timer             m_playbackTimer;
         #endregion
 
+        #region Construction
+        public BasePreviewEngine()
+        {
+            m_playbackState = PlaybackState.Stop;
+
+            m_pTimeline = CTimeline.New();
+            m_pFeedback = CSampleGrabberCB.CFeedback.New(this);
+
+            m_playbackTimer = new Timer(100);
+            m_playbackTimer.Elapsed += new ElapsedEventHandler(OnPlaybackTimedEvent);
+        }
+        #endregion
+
         #region Properties
         public virtual ILibraryItem PreviewItem
         {
@@ -49,6 +61,35 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 // Adds an empty node at index 0 of the timeline after every assignment, even when
                 // SetPreviewItem returns false.
                 int iRet = CTimeline.CreateEmptyNode(m_pTimeline, 0);
+            }
+        }
+
+        /// <summary>
+        /// Read from the graph helper; zero before Play has configured one.
+        /// </summary>
+        public virtual TimeSpan Duration
+        {
+            get
+            {
+                if (m_pGraphHelper == null)
+                {
+                    return TimeSpan.Zero;
+                }
+
+                return new TimeSpan(CGraphHelper.GetDuration(m_pGraphHelper));
+            }
+        }
+
+        public virtual TimeSpan CurrentPosition
+        {
+            get
+            {
+                if (m_pGraphHelper == null)
+                {
+                    return TimeSpan.Zero;
+                }
+
+                return new TimeSpan(CGraphHelper.GetCurrentPosition(m_pGraphHelper));
             }
         }
         #endregion
@@ -168,6 +209,11 @@ namespace Calvirel.BrabeLor.PreviewEngine
             }
         }
 
+        public virtual PlaybackState State()
+        {
+            return m_playbackState;
+        }
+
         #endregion
 
         #region ISampleCallback
@@ -191,6 +237,18 @@ namespace Calvirel.BrabeLor.PreviewEngine
         {
             add { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Combine(m_PlaybackStateChanged, value); }
             remove { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Remove(m_PlaybackStateChanged, value); }
+        }
+
+        protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
+        {
+            PlaybackStateChangedEventHandler handler = null;
+
+            handler = m_PlaybackStateChanged;
+
+            if (null != handler)
+            {
+                handler(sender, newState);
+            }
         }
 
         event PlaybackProgressEventHandler m_PlaybackProgressChanged;
@@ -258,6 +316,26 @@ namespace Calvirel.BrabeLor.PreviewEngine
             {
                 CSampleGrabberCB.CFeedback.Delete(this.m_pFeedback);
                 this.m_pFeedback = null; 
+            }
+        }
+
+        /// <summary>
+        /// Replaces any earlier graph with a new one that hands its frames to the feedback, and
+        /// renders the current item into it when one is set.
+        /// </summary>
+        virtual protected void ConfigureGraphHelper()
+        {
+            if (m_pGraphHelper != null)
+            {
+                CGraphHelper.Delete(m_pGraphHelper);
+                m_pGraphHelper = null;
+            }
+
+            m_pGraphHelper = CGraphHelper.New(m_pFeedback);
+
+            if (m_item != null)
+            {
+                CGraphHelper.RenderFile(m_pGraphHelper, m_item.FullPath);
             }
         }
 

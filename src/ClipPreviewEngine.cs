@@ -1,8 +1,6 @@
 using System.Timers;
 using System.Windows;
 
-using Calvirel.BrabeLor.Common;
-using Calvirel.BrabeLor.Utils;
 using Calvirel.BrabeLor.Models;
 using Calvirel.BrabeLor.DAL;
 

@@ -161,6 +161,11 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 }
             }
         }
+
+        public virtual PlaybackState State()
+        {
+            return m_playbackState;
+        }
         #endregion
 
         #region ISampleCallback
@@ -180,6 +185,18 @@ namespace Calvirel.BrabeLor.PreviewEngine
         {
             add { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Combine(m_PlaybackStateChanged, value); }
             remove { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Remove(m_PlaybackStateChanged, value); }
+        }
+
+        protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
+        {
+            PlaybackStateChangedEventHandler handler = null;
+
+            handler = m_PlaybackStateChanged;
+
+            if (null != handler)
+            {
+                handler(sender, newState);
+            }
         }
 
         event PlaybackProgressEventHandler m_PlaybackProgressChanged;
