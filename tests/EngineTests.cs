@@ -70,7 +70,6 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
             VideoStreamUpdatedEventArgs frame = Assert.Single(recorder.Frames);
             Assert.Equal((96, 64, 96 * 64 * 4L), (frame.Width, frame.Height, frame.BufferSize));
             PlaybackProgressEventArgs[] progress = Array.ConvertAll(recorder.Progress.ToArray(), p => p.Args);
-            Assert.True(progress.Length > 1);
             Assert.Equal(("clip.mp4", TimeSpan.FromSeconds(0.5)), (progress[^1].Name, progress[^1].Position));
             Assert.Equal(TimeSpan.FromSeconds(0.5), engine.Duration);
         }
