@@ -128,9 +128,8 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
             SpinWait.SpinUntil(() => recorder.States.Count == 2, TimeSpan.FromSeconds(1));
             Assert.Equal(new[] { (engine, PlaybackState.Play), (engine, PlaybackState.Stop) },
                 Array.ConvertAll(recorder.States.ToArray(), s => ((MoviePreviewEngine)s.Sender, s.State)));
-            Assert.All(recorder.Progress, p => Assert.Same(engine, p.Sender));
-            Assert.Equal("Beach", recorder.Progress.ToArray()[0].Args.Name);
-            Assert.Equal("Waves", recorder.Progress.ToArray()[^1].Args.Name);
+            Assert.All(recorder.Progress, p => Assert.Equal((engine, p.Args.Position < TimeSpan.FromSeconds(0.5) ? "Beach" : "Waves"),
+                ((MoviePreviewEngine)p.Sender, p.Args.Name)));
             Assert.Equal((96, 64), (recorder.Frames.ToArray()[0].Width, recorder.Frames.ToArray()[0].Height));
 
             engine.PreviewItem = new LibraryItem("Unknown", "Unknown");
