@@ -4,10 +4,22 @@ using System.Windows;
 using System.Reflection;
 using System.Timers;
 
+using Calvirel.BrabeLor.MovieEngine;
+
 namespace Calvirel.BrabeLor.PreviewEngine
 {
     unsafe internal class GraphicPreviewEngine : BasePreviewEngine
     {
+        /// <summary>
+        /// After the item, renders the picture the graphic stands over.
+        /// </summary>
+        protected override void ConfigureGraphHelper()
+        {
+            base.ConfigureGraphHelper();
+
+            CGraphHelper.RenderFile(m_pGraphHelper, GetPreviewPicture());
+        }
+
         /// <summary>
         /// Returns one of two picture files stored next to the entry executable. Index must be 0 or
         /// 1, otherwise it throws.

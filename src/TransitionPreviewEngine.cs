@@ -4,6 +4,7 @@ using System.Windows;
 using System.Reflection;
 using System.Timers;
 
+using Calvirel.BrabeLor.MovieEngine;
 using Calvirel.BrabeLor.Models;
 using Calvirel.BrabeLor.DAL;
 
@@ -11,6 +12,17 @@ namespace Calvirel.BrabeLor.PreviewEngine
 {
     unsafe internal class TransitionPreviewEngine : BasePreviewEngine
     {
+        /// <summary>
+        /// After the item, renders the two pictures the transition goes between.
+        /// </summary>
+        protected override void ConfigureGraphHelper()
+        {
+            base.ConfigureGraphHelper();
+
+            CGraphHelper.RenderFile(m_pGraphHelper, GetPreviewPicture(0));
+            CGraphHelper.RenderFile(m_pGraphHelper, GetPreviewPicture(1));
+        }
+
         /// <summary>
         /// Returns one of two picture files next to the entry executable. Index must be 0 or 1,
         /// otherwise it throws.
