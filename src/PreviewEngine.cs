@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using Calvirel.BrabeLor.Models;
@@ -14,7 +15,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         static List<IPlayback> m_previewEngines;
         /// <summary>
-        /// Nothing shown assigns this field, so CurrentPreviewEngine returns null.
+        /// The engine that last entered Play, kept by OnPlaybackStateChanged.
         /// </summary>
         static IPreviewEngine m_currentPreviewEngine;
         static IPreviewEngine m_clipPreviewEngine;
@@ -27,10 +28,31 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         #region Construction
         /// <summary>
-        /// Empty, so the engines and their native resources are never disposed here.
+        /// Disposes the engines that are IDisposable and forgets them, the list and the current
+        /// engine, so that the next access to PreviewEngines creates them afresh.
         /// </summary>
         static public void Release()
         {
+            IPreviewEngine[] engines = { m_moviePreviewEngine, m_clipPreviewEngine, m_photoPreviewEngine,
+                m_musicPreviewEngine, m_transitionPreviewEngine, m_graphicPreviewEngine };
+
+            foreach (IPreviewEngine engine in engines)
+            {
+                if (null != engine)
+                {
+                    engine.PlaybackStateChanged -= OnPlaybackStateChanged;
+                    (engine as IDisposable)?.Dispose();
+                }
+            }
+
+            m_previewEngines = null;
+            m_currentPreviewEngine = null;
+            m_moviePreviewEngine = null;
+            m_clipPreviewEngine = null;
+            m_photoPreviewEngine = null;
+            m_musicPreviewEngine = null;
+            m_transitionPreviewEngine = null;
+            m_graphicPreviewEngine = null;
         }
         #endregion
 
@@ -88,6 +110,11 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 m_previewEngines.Add(m_transitionPreviewEngine);
                 m_previewEngines.Add(m_graphicPreviewEngine);
 
+                foreach (IPreviewEngine engine in m_previewEngines)
+                {
+                    engine.PlaybackStateChanged += OnPlaybackStateChanged;
+                }
+
                 return m_previewEngines;
             }
         }
@@ -97,6 +124,16 @@ namespace Calvirel.BrabeLor.PreviewEngine
             get
             {
                 return m_currentPreviewEngine;
+            }
+        }
+        #endregion
+
+        #region Event Handlers
+        static void OnPlaybackStateChanged(Object sender, PlaybackState newState)
+        {
+            if (PlaybackState.Play == newState)
+            {
+                m_currentPreviewEngine = (IPreviewEngine)sender;
             }
         }
         #endregion
