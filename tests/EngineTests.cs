@@ -45,6 +45,21 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
             }
         }
 
+        /// <summary>
+        /// Plays the item to the end, then waits a few more ticks of the timer.
+        /// </summary>
+        internal static Recorder PlayToTheEnd(IPreviewEngine engine, string path)
+        {
+            Recorder recorder = new Recorder(engine, path);
+
+            engine.Play();
+
+            Assert.True(recorder.WaitForEnd());
+            Thread.Sleep(300);
+
+            return recorder;
+        }
+
         [Fact]
         public void Registry_GivesTheSixEnginesInOrder_AndTheSameListAgain()
         {
@@ -61,11 +76,8 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
         public void Clip_PlaysTheVideo_FrameOfItsSize_ProgressUpToItsLength()
         {
             ClipPreviewEngine engine = new ClipPreviewEngine();
-            Recorder recorder = new Recorder(engine, Data("clip.mp4"));
+            Recorder recorder = PlayToTheEnd(engine, Data("clip.mp4"));
 
-            engine.Play();
-
-            Assert.True(recorder.WaitForEnd());
             Assert.Equal((engine, PlaybackState.Play), Assert.Single(recorder.States));
             VideoStreamUpdatedEventArgs frame = Assert.Single(recorder.Frames);
             Assert.Equal((96, 64, 96 * 64 * 4L), (frame.Width, frame.Height, frame.BufferSize));
@@ -98,13 +110,8 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
         [Fact]
         public void Photo_OneFrameOfItsSize_DoneOnTheFirstTick()
         {
-            PhotoPreviewEngine engine = new PhotoPreviewEngine();
-            Recorder recorder = new Recorder(engine, Data("photo.jpg"));
+            Recorder recorder = PlayToTheEnd(new PhotoPreviewEngine(), Data("photo.jpg"));
 
-            engine.Play();
-
-            Assert.True(recorder.WaitForEnd());
-            Thread.Sleep(300);
             VideoStreamUpdatedEventArgs frame = Assert.Single(recorder.Frames);
             Assert.Equal((64, 48), (frame.Width, frame.Height));
             Assert.Equal(TimeSpan.Zero, Assert.Single(recorder.Progress).Args.Duration);
