@@ -81,8 +81,8 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
             Assert.Equal((engine, PlaybackState.Play), Assert.Single(recorder.States));
             VideoStreamUpdatedEventArgs frame = Assert.Single(recorder.Frames);
             Assert.Equal((96, 64, 96 * 64 * 4L), (frame.Width, frame.Height, frame.BufferSize));
-            PlaybackProgressEventArgs[] progress = Array.ConvertAll(recorder.Progress.ToArray(), p => p.Args);
-            Assert.Equal(("clip.mp4", TimeSpan.FromSeconds(0.5)), (progress[^1].Name, progress[^1].Position));
+            PlaybackProgressEventArgs last = recorder.Progress.ToArray()[^1].Args;
+            Assert.Equal(("clip.mp4", TimeSpan.FromSeconds(0.5)), (last.Name, last.Position));
             Assert.Equal(TimeSpan.FromSeconds(0.5), engine.Duration);
         }
 
