@@ -148,16 +148,15 @@ namespace Calvirel.BrabeLor.PreviewEngine
             if (m_pGraphHelper == null)
                 return;
 
-            // The timer starts before Run, so if Run fails the timer keeps firing while the state
-            // is unchanged.
-            m_playbackTimer.Start();
-
             int hr = CGraphHelper.Run(m_pGraphHelper);
 
+            // A negative HRESULT means Run failed: the timer stays stopped and the state is kept.
             if (hr < 0)
             {
                 return;
             }
+
+            m_playbackTimer.Start();
 
             m_playbackState = PlaybackState.Play;
 
@@ -297,11 +296,13 @@ namespace Calvirel.BrabeLor.PreviewEngine
         #region Helper Functions
 
         /// <summary>
-        /// Deletes the native objects and sets each field to null, so calling this twice is
-        /// harmless.
+        /// Stops the playback timer, then deletes the native objects and sets each field to null,
+        /// so calling this twice is harmless.
         /// </summary>
         private void Cleanup()
         {
+            m_playbackTimer.Stop();
+
             if(this.m_pTimeline != null) 
             {
                 CTimeline.Delete(this.m_pTimeline);

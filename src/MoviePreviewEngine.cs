@@ -62,8 +62,8 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 name = String.Empty;
                 description = String.Empty;
 
-                // The movie is looked up by item name. If the load fails, the movie keeps its
-                // previous element lists, but m_item still changes below.
+                // The movie is looked up by item name. If the load fails, the movie gets empty
+                // element lists, so nothing of the previous movie plays under the new item.
                 if(movieDAL.LoadMovie(value.Name, ref name, ref description, ref videos, ref musics, ref graphics, false))
                 {
                     System.Collections.ObjectModel.ObservableCollection<IMovieElement> newVideos = null;
@@ -96,6 +96,12 @@ namespace Calvirel.BrabeLor.PreviewEngine
                     m_movie.Videos = newVideos;
                     m_movie.Musics = newMusics;
                     m_movie.Graphics = newGraphics;
+                }
+                else
+                {
+                    m_movie.Videos = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    m_movie.Musics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    m_movie.Graphics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
                 }
 
                 // A null value throws at value.Name before this line runs, so m_item is never set

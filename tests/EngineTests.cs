@@ -118,7 +118,7 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
         }
 
         [Fact]
-        public void Movie_FoundByName_PlaysItsVideos_AnUnknownNameKeepsThem()
+        public void Movie_FoundByName_PlaysItsVideos_AnUnknownNamePlaysNothing()
         {
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "MovieLibrary.xml"),
                 "<MovieLibrary><Movie Name=\"Holiday\" Description=\"Sea\">"
@@ -142,7 +142,7 @@ namespace Calvirel.BrabeLor.PreviewEngine.Tests
             engine.PreviewItem = new LibraryItem("Unknown", "Unknown");
             engine.Play();
 
-            Assert.Equal(TimeSpan.FromSeconds(1), engine.Duration);
+            Assert.Equal((TimeSpan.Zero, PlaybackState.Stop), (engine.Duration, engine.State()));
             engine.Stop();
         }
 
