@@ -60,7 +60,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
                 // Adds an empty node at index 0 of the timeline after every assignment, even when
                 // SetPreviewItem returns false.
-                int iRet = CTimeline.CreateEmptyNode(m_pTimeline, 0);
+                CTimeline.CreateEmptyNode(m_pTimeline, 0);
             }
         }
 
@@ -240,9 +240,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
         {
-            PlaybackStateChangedEventHandler handler = null;
-
-            handler = m_PlaybackStateChanged;
+            PlaybackStateChangedEventHandler handler = m_PlaybackStateChanged;
 
             if (null != handler)
             {
@@ -259,11 +257,9 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         protected virtual void raise_PlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
         {
-            PlaybackProgressEventHandler handler = null;
-
             // Copying the delegate first keeps a handler removed during the null check from
             // causing a NullReferenceException.
-            handler = m_PlaybackProgressChanged;
+            PlaybackProgressEventHandler handler = m_PlaybackProgressChanged;
 
             if (null != handler)
             {
@@ -280,9 +276,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         protected virtual void raise_VideoStreamUpdated(VideoStreamUpdatedEventArgs value)
         {
-            VideoStreamUpdatedHandler handler = null;
-
-            handler = m_VideoStreamUpdated;
+            VideoStreamUpdatedHandler handler = m_VideoStreamUpdated;
 
             if (null != handler)
             {

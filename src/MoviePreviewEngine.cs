@@ -43,8 +43,6 @@ namespace Calvirel.BrabeLor.PreviewEngine
             {
                 MovieLibraryDAL movieDAL = null;
 
-                IMovieElement element = null;
-
                 System.Collections.Generic.List<IMovieElement> videos = null;
                 System.Collections.Generic.List<IMovieElement> musics = null;
                 System.Collections.Generic.List<IMovieElement> graphics = null;
@@ -195,9 +193,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
         {
-            PlaybackStateChangedEventHandler handler = null;
-
-            handler = m_PlaybackStateChanged;
+            PlaybackStateChangedEventHandler handler = m_PlaybackStateChanged;
 
             if (null != handler)
             {
@@ -218,9 +214,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
         /// </summary>
         protected virtual void raise_PlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
         {
-            PlaybackProgressEventHandler handler = null;
-
-            handler = m_PlaybackProgressChanged;
+            PlaybackProgressEventHandler handler = m_PlaybackProgressChanged;
 
             if (null != handler)
             {
@@ -237,9 +231,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
         protected virtual void raise_VideoStreamUpdated(VideoStreamUpdatedEventArgs value)
         {
-            VideoStreamUpdatedHandler handler = null;
-
-            handler = m_VideoStreamUpdated;
+            VideoStreamUpdatedHandler handler = m_VideoStreamUpdated;
 
             if (null != handler)
             {
