@@ -118,7 +118,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
             m_playbackState = PlaybackState.Play;
 
-            raise_PlaybackStateChanged(this, PlaybackState.Play);
+            RaisePlaybackStateChanged(this, PlaybackState.Play);
         }
 
         public virtual void Pause()
@@ -140,7 +140,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
             m_playbackState = PlaybackState.Pause;
 
-            raise_PlaybackStateChanged(this, PlaybackState.Pause);
+            RaisePlaybackStateChanged(this, PlaybackState.Pause);
         }
 
         public virtual void Resume()
@@ -160,7 +160,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
 
             m_playbackState = PlaybackState.Play;
 
-            raise_PlaybackStateChanged(this, PlaybackState.Play);
+            RaisePlaybackStateChanged(this, PlaybackState.Play);
         }
 
         public virtual void Stop()
@@ -179,7 +179,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             
             m_playbackState = PlaybackState.Stop;
 
-            raise_PlaybackStateChanged(this, PlaybackState.Stop);
+            RaisePlaybackStateChanged(this, PlaybackState.Stop);
         }
 
         public virtual void GoTo(TimeSpan position)
@@ -222,13 +222,13 @@ namespace Calvirel.BrabeLor.PreviewEngine
         /// </summary>
         public virtual void UpdateSample(double time, System.IntPtr buffer, long bufferSize, int width, int height)
         {   
-            raise_VideoStreamUpdated(new VideoStreamUpdatedEventArgs(buffer, bufferSize, width, height));
+            RaiseVideoStreamUpdated(new VideoStreamUpdatedEventArgs(buffer, bufferSize, width, height));
         }
         #endregion
 
         #region Events
         /// <summary>
-        /// Explicit accessors store handlers in private fields so the raise_ methods can read them;
+        /// Explicit accessors store handlers in private fields so the Raise methods can read them;
         /// there is no lock.
         /// </summary>
         event PlaybackStateChangedEventHandler m_PlaybackStateChanged;
@@ -238,7 +238,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             remove { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Remove(m_PlaybackStateChanged, value); }
         }
 
-        protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
+        protected virtual void RaisePlaybackStateChanged(Object sender, PlaybackState newState)
         {
             PlaybackStateChangedEventHandler handler = m_PlaybackStateChanged;
 
@@ -255,7 +255,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             remove { m_PlaybackProgressChanged = (PlaybackProgressEventHandler)System.Delegate.Remove(m_PlaybackProgressChanged, value); }
         }
 
-        protected virtual void raise_PlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
+        protected virtual void RaisePlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
         {
             // Copying the delegate first keeps a handler removed during the null check from
             // causing a NullReferenceException.
@@ -274,7 +274,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             remove { m_VideoStreamUpdated = (VideoStreamUpdatedHandler)System.Delegate.Remove(m_VideoStreamUpdated, value); }
         }
 
-        protected virtual void raise_VideoStreamUpdated(VideoStreamUpdatedEventArgs value)
+        protected virtual void RaiseVideoStreamUpdated(VideoStreamUpdatedEventArgs value)
         {
             VideoStreamUpdatedHandler handler = m_VideoStreamUpdated;
 
@@ -358,7 +358,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             if (position >= duration)
             {
                 Debug.WriteLine("Base Preview Engine:  Play finished");
-                raise_PlaybackProgressChanged(this, new PlaybackProgressEventArgs(Name, duration, duration));
+                RaisePlaybackProgressChanged(this, new PlaybackProgressEventArgs(Name, duration, duration));
                 m_playbackTimer.Stop();
             }
             else
@@ -366,7 +366,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 Debug.WriteLine(String.Format("Base Preview Engine: current playback position {0}, duration {1}",
                     position, duration)); 
 
-                raise_PlaybackProgressChanged(this, new PlaybackProgressEventArgs(Name, position, duration));
+                RaisePlaybackProgressChanged(this, new PlaybackProgressEventArgs(Name, position, duration));
             }
         }
         #endregion

@@ -179,7 +179,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
         /// </summary>
         public virtual void UpdateSample(double time, IntPtr buffer, long bufferSize, int width, int height)
         {
-            raise_VideoStreamUpdated(new VideoStreamUpdatedEventArgs(buffer, bufferSize, width, height));
+            RaiseVideoStreamUpdated(new VideoStreamUpdatedEventArgs(buffer, bufferSize, width, height));
         }
         #endregion
 
@@ -191,7 +191,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             remove { m_PlaybackStateChanged = (PlaybackStateChangedEventHandler)System.Delegate.Remove(m_PlaybackStateChanged, value); }
         }
 
-        protected virtual void raise_PlaybackStateChanged(Object sender, PlaybackState newState)
+        protected virtual void RaisePlaybackStateChanged(Object sender, PlaybackState newState)
         {
             PlaybackStateChangedEventHandler handler = m_PlaybackStateChanged;
 
@@ -212,7 +212,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
         /// Copying the delegate first keeps a handler removed at the same moment from causing a
         /// NullReferenceException.
         /// </summary>
-        protected virtual void raise_PlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
+        protected virtual void RaisePlaybackProgressChanged(Object sender, PlaybackProgressEventArgs args)
         {
             PlaybackProgressEventHandler handler = m_PlaybackProgressChanged;
 
@@ -229,7 +229,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             remove { m_VideoStreamUpdated = (VideoStreamUpdatedHandler)System.Delegate.Remove(m_VideoStreamUpdated, value); }
         }
 
-        protected virtual void raise_VideoStreamUpdated(VideoStreamUpdatedEventArgs value)
+        protected virtual void RaiseVideoStreamUpdated(VideoStreamUpdatedEventArgs value)
         {
             VideoStreamUpdatedHandler handler = m_VideoStreamUpdated;
 
@@ -243,7 +243,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
         #region Event Handlers
         private void OnPlaybackProgress(Object sender, PlaybackProgressEventArgs args)
         {
-            raise_PlaybackProgressChanged(this, args);
+            RaisePlaybackProgressChanged(this, args);
         }
 
         /// <summary>
@@ -253,12 +253,12 @@ namespace Calvirel.BrabeLor.PreviewEngine
         {
             m_playbackState = newState;
 
-            raise_PlaybackStateChanged(this, newState);
+            RaisePlaybackStateChanged(this, newState);
         }
 
         private void OnUpdateVideoStream(VideoStreamUpdatedEventArgs args)
         {
-            raise_VideoStreamUpdated(args);
+            RaiseVideoStreamUpdated(args);
         }
         #endregion
     }
