@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 
 using Calvirel.BrabeLor.MovieEngine;
@@ -43,48 +45,48 @@ namespace Calvirel.BrabeLor.PreviewEngine
             {
                 MovieLibraryDAL movieDAL = null;
 
-                System.Collections.Generic.List<IMovieElement> videos = null;
-                System.Collections.Generic.List<IMovieElement> musics = null;
-                System.Collections.Generic.List<IMovieElement> graphics = null;
+                List<IMovieElement> videos = null;
+                List<IMovieElement> musics = null;
+                List<IMovieElement> graphics = null;
 
                 string name = null;
                 string description = null;
 
-                // The final argument false is passed as is to the DAL load call.
                 movieDAL = MovieLibraryDAL.GetInstance();
 
-                videos = new System.Collections.Generic.List<IMovieElement>();
-                musics = new System.Collections.Generic.List<IMovieElement>();
-                graphics = new System.Collections.Generic.List<IMovieElement>();
+                videos = new List<IMovieElement>();
+                musics = new List<IMovieElement>();
+                graphics = new List<IMovieElement>();
 
                 name = String.Empty;
                 description = String.Empty;
 
                 // The movie is looked up by item name. If the load fails, the movie gets empty
                 // element lists, so nothing of the previous movie plays under the new item.
+                // The final argument false is passed as is to the DAL load call.
                 if(movieDAL.LoadMovie(value.Name, ref name, ref description, ref videos, ref musics, ref graphics, false))
                 {
-                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newVideos = null;
-                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newMusics = null;
-                    System.Collections.ObjectModel.ObservableCollection<IMovieElement> newGraphics = null;
+                    ObservableCollection<IMovieElement> newVideos = null;
+                    ObservableCollection<IMovieElement> newMusics = null;
+                    ObservableCollection<IMovieElement> newGraphics = null;
 
                     // The loaded lists are copied into new observable collections, so the movie
                     // never holds the DAL's list instances.
-                    newVideos = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    newVideos = new ObservableCollection<IMovieElement>();
 
                     foreach(IMovieElement video in videos)
                     {
                         newVideos.Add(video);
                     }
 
-                    newMusics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    newMusics = new ObservableCollection<IMovieElement>();
 
                     foreach (IMovieElement music in musics)
                     {
                         newMusics.Add(music);
                     }
 
-                    newGraphics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    newGraphics = new ObservableCollection<IMovieElement>();
 
                     foreach (IMovieElement graphic in graphics)
                     {
@@ -97,9 +99,9 @@ namespace Calvirel.BrabeLor.PreviewEngine
                 }
                 else
                 {
-                    m_movie.Videos = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
-                    m_movie.Musics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
-                    m_movie.Graphics = new System.Collections.ObjectModel.ObservableCollection<IMovieElement>();
+                    m_movie.Videos = new ObservableCollection<IMovieElement>();
+                    m_movie.Musics = new ObservableCollection<IMovieElement>();
+                    m_movie.Graphics = new ObservableCollection<IMovieElement>();
                 }
 
                 // A null value throws at value.Name before this line runs, so m_item is never set
