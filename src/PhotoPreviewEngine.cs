@@ -17,7 +17,7 @@ namespace Calvirel.BrabeLor.PreviewEngine
             bool bCallDispose = false;
             try
             {
-                pBuffer = (byte*)(0);
+                pBuffer = null;
 
                 // The flag is set only after the try body finishes, so the finally block disposes
                 // only when construction throws.
